@@ -1,0 +1,70 @@
+using System;
+using System.Runtime.InteropServices;
+using static Autodesk.Revit.InternalStaticConverters;
+
+namespace Autodesk.Revit
+{
+    internal partial class PlugInManagerUIWeakRef : IDisposable
+    {
+        /// <summary>
+        /// Native weak pointer; null once deleted, which makes deleteWeakPointer safe to call more
+        /// than once.
+        /// </summary>
+        private unsafe NativeWeakPointer* m_weakPtr;
+
+        private void Finalize()
+        {
+            deleteWeakPointer();
+        }
+
+        private void Finalise()
+        {
+            deleteWeakPointer();
+        }
+
+        /// <summary>
+        /// Both the weak pointer and its target are validated before the target is returned.
+        /// </summary>
+        internal unsafe PlugInManagerUI* getValidPtr()
+        {
+            validateManagedInstance(m_weakPtr);
+            PlugInManagerUI* ptr = (PlugInManagerUI*)getProxyLinkTarget((ProxyLink*)m_weakPtr);
+            validateNativeInstance(ptr);
+            GC.KeepAlive(this);
+            return ptr;
+        }
+
+        /// <summary>
+        /// The field is cleared in finally, so a failed delete is never retried on the same
+        /// pointer.
+        /// </summary>
+        private unsafe void deleteWeakPointer()
+        {
+            try
+            {
+                NativeWeakPointer* weakPtr = m_weakPtr;
+                if (weakPtr != null)
+                {
+                    deleteNativeWeakPointer(weakPtr, 1u);
+                }
+            }
+            finally
+            {
+                m_weakPtr = null;
+            }
+        }
+
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            deleteWeakPointer();
+        }
+
+        public void Dispose()
+        {
+            Dispose(disposing: true);
+            // The weak pointer is gone, so the finalizer has nothing left to delete.
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+}

@@ -1,0 +1,158 @@
+using Autodesk.Revit.Proxy;
+using Autodesk.Revit.Proxy.DB;
+using Autodesk.Revit.Proxy.DB.Events;
+using Autodesk.Revit.Proxy.DB.Structure;
+
+using Autodesk.Revit.Proxy.Exceptions;
+
+using System;
+using System.Runtime.InteropServices;
+using static Autodesk.Revit.InternalStaticConverters;
+
+namespace Autodesk.Revit.Proxy.UI
+{
+    /// <summary>
+    /// This class holds thin line options for an active view.
+    /// </summary>
+    /// <remarks>
+    /// QSR_INFO: IsValueType:false
+    /// </remarks>
+    internal class ThinLinesOptionsProxy : IDisposable
+    {
+        /// <summary>
+        /// Weak reference to a native object owned elsewhere; consulted only when m_pOwnedObject is
+        /// null.
+        /// </summary>
+        protected readonly ThinLinesOptionsWeakRef m_wpRefObject;
+
+        /// <summary>
+        /// Native object this wrapper owns and must free; null when it only borrows through the
+        /// weak reference or after release.
+        /// </summary>
+        protected unsafe ThinLinesOptions* m_pOwnedObject;
+
+        private void Finalize()
+        {
+            ReleaseUnmanagedResources(true);
+        }
+
+        private void Finalise()
+        {
+            ReleaseUnmanagedResources(false);
+        }
+
+        /// <summary>
+        /// Frees the owned native object at most once, since the pointer is cleared afterwards.
+        /// When disposing is true it is freed at once; otherwise it goes to the hospice if one
+        /// exists, or is freed here unless the process is exiting without at-exit handlers.
+        /// </summary>
+        internal virtual unsafe void ReleaseUnmanagedResources([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            ThinLinesOptions* pOwnedObject = m_pOwnedObject;
+            if (pOwnedObject != null)
+            {
+                if (disposing)
+                {
+                    ThinLinesOptions* ptr = pOwnedObject;
+                    APIThinLinesOptions_realDispose(ptr);
+                    delete((void*)ptr, 24uL);
+                }
+                else
+                {
+                    // On the finalizer path the object goes to the hospice so it can be freed
+                    // later rather than here.
+                    if (gcHospiceGet() != null)
+                    {
+                        gcHospiceAdd(gcHospiceGet(), (IntPtr)m_pOwnedObject);
+                    }
+                    else if (!exitWithoutAtExitGet())
+                    {
+                        pOwnedObject = m_pOwnedObject;
+                        ThinLinesOptions* ptr2 = pOwnedObject;
+                        if (ptr2 != null)
+                        {
+                            APIThinLinesOptions_realDispose(ptr2);
+                            delete((void*)ptr2, 24uL);
+                        }
+                    }
+                }
+                // Clearing the pointer makes later calls no-ops and makes IsValidObject fall back
+                // to the weak reference.
+                m_pOwnedObject = null;
+            }
+        }
+
+        /// <summary>
+        /// True if object is valid; false if it is invalid due to Undo, Redo etc.
+        /// </summary>
+        public unsafe bool IsValidObject
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                // An owned pointer counts as valid outright; only a borrowed object is checked
+                // through the weak reference.
+                bool result = ((m_pOwnedObject != null) ? true : m_wpRefObject.isValid());
+                // Keeps this wrapper reachable until the check completes, so finalization cannot
+                // free the native object meanwhile.
+                GC.KeepAlive(this);
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// Returns the owned pointer, else the weak reference's target; throws
+        /// InvalidObjectExceptionProxy when both are null.
+        /// </summary>
+        protected unsafe ThinLinesOptions* getValidObject()
+        {
+            ThinLinesOptions* ptr = m_pOwnedObject;
+            ThinLinesOptions* ptr2 = ((ptr != null) ? ptr : m_wpRefObject.getValidPtr());
+            if (ptr2 == null)
+            {
+                throw new InvalidObjectExceptionProxy(new FunctionIdProxy("F:\\Ship\\2025_px64\\Source\\Revit\\RevitUIAPI\\gensrc\\APIThinLinesOptionsProxy.cpp", 94, "Autodesk::Revit::Proxy::UI::ThinLinesOptionsProxy::getValidObject"), "Cannot access disposed object of type ThinLinesOptions.");
+            }
+            GC.KeepAlive(this);
+            return ptr2;
+        }
+
+        internal unsafe ThinLinesOptions* getNativeObjectAsThinLinesOptions()
+        {
+            return getValidObject();
+        }
+
+        /// <summary>
+        /// The weak reference is released in finally so it is freed even if releasing the owned
+        /// object throws.
+        /// </summary>
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    ReleaseUnmanagedResources(disposing: true);
+                }
+                finally
+                {
+                    m_wpRefObject.Dispose();
+                }
+            }
+            else
+            {
+                ReleaseUnmanagedResources(disposing: false);
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(disposing: true);
+            // The native object is already released, so the finalizer must not run a second
+            // release.
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+
+    }
+
+}
