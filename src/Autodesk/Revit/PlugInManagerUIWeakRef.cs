@@ -12,6 +12,15 @@ namespace Autodesk.Revit
         /// </summary>
         private unsafe NativeWeakPointer* m_weakPtr;
 
+        /// <summary>
+        /// Makes the native weak pointer to an object that the application owns.
+        /// </summary>
+        internal unsafe PlugInManagerUIWeakRef(PlugInManagerUI* pObject)
+        {
+            m_weakPtr = newNativeWeakPointer(pObject);
+            GC.KeepAlive(this);
+        }
+
         private void Finalize()
         {
             deleteWeakPointer();
@@ -32,6 +41,18 @@ namespace Autodesk.Revit
             validateNativeInstance(ptr);
             GC.KeepAlive(this);
             return ptr;
+        }
+
+        /// <summary>
+        /// False, rather than a throw, once either the weak pointer or its target is gone.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        internal unsafe bool isValid()
+        {
+            NativeWeakPointer* weakPtr = m_weakPtr;
+            bool result = weakPtr != null && getProxyLinkTarget((ProxyLink*)weakPtr) != null;
+            GC.KeepAlive(this);
+            return result;
         }
 
         /// <summary>
