@@ -31,6 +31,22 @@ namespace Autodesk.Revit.Proxy.UI
         /// </summary>
         protected unsafe MacroManagerUI* m_pOwnedObject;
 
+        /// <summary>
+        /// Wraps a native object; the wrapper owns and frees it when ownsObject is true, and
+        /// otherwise only borrows it from the application.
+        /// </summary>
+        internal unsafe MacroManagerUIProxy(MacroManagerUI* pObject, [MarshalAs(UnmanagedType.U1)] bool ownsObject)
+        {
+            // The weak reference is made either way: Dispose releases it, and IsValidObject falls
+            // back to it once the owned pointer is cleared.
+            m_wpRefObject = new MacroManagerUIWeakRef(pObject);
+            if (ownsObject)
+            {
+                m_pOwnedObject = pObject;
+            }
+            GC.KeepAlive(this);
+        }
+
         private void Finalize()
         {
             ReleaseUnmanagedResources(true);

@@ -64,9 +64,12 @@ namespace Autodesk.Revit
             return s_disposed.Contains((IntPtr)p);
         }
 
-        internal static unsafe int weakPointerCount(void* target)
+        /// <summary>
+        /// How many blocks are allocated, weak pointers included.
+        /// </summary>
+        internal static int blockCount()
         {
-            return s_links.TryGetValue((IntPtr)target, out List<IntPtr> links) ? links.Count : 0;
+            return s_blocks.Count;
         }
 
         /// <summary>
