@@ -70,9 +70,8 @@ namespace Autodesk.Revit.Proxy.UI
             {
                 if (disposing)
                 {
-                    MacroManagerUI* ptr = pOwnedObject;
-                    APIMacroManagerUI_realDispose(ptr);
-                    delete((void*)ptr, 16uL);
+                    APIMacroManagerUI_realDispose(pOwnedObject);
+                    delete(pOwnedObject, 16uL);
                 }
                 else
                 {
@@ -84,13 +83,8 @@ namespace Autodesk.Revit.Proxy.UI
                     }
                     else if (!exitWithoutAtExitGet())
                     {
-                        pOwnedObject = m_pOwnedObject;
-                        MacroManagerUI* ptr2 = pOwnedObject;
-                        if (ptr2 != null)
-                        {
-                            APIMacroManagerUI_realDispose(ptr2);
-                            delete((void*)ptr2, 16uL);
-                        }
+                        APIMacroManagerUI_realDispose(pOwnedObject);
+                        delete(pOwnedObject, 16uL);
                     }
                 }
                 // Clearing the pointer makes later calls no-ops and makes IsValidObject fall back

@@ -69,9 +69,8 @@ namespace Autodesk.Revit.Proxy.UI
             {
                 if (disposing)
                 {
-                    PlugInManagerUI* ptr = pOwnedObject;
-                    APIPlugInManagerUI_realDispose(ptr);
-                    delete((void*)ptr, 16uL);
+                    APIPlugInManagerUI_realDispose(pOwnedObject);
+                    delete(pOwnedObject, 16uL);
                 }
                 else
                 {
@@ -83,13 +82,8 @@ namespace Autodesk.Revit.Proxy.UI
                     }
                     else if (!exitWithoutAtExitGet())
                     {
-                        pOwnedObject = m_pOwnedObject;
-                        PlugInManagerUI* ptr2 = pOwnedObject;
-                        if (ptr2 != null)
-                        {
-                            APIPlugInManagerUI_realDispose(ptr2);
-                            delete((void*)ptr2, 16uL);
-                        }
+                        APIPlugInManagerUI_realDispose(pOwnedObject);
+                        delete(pOwnedObject, 16uL);
                     }
                 }
                 // Clearing the pointer makes later calls no-ops and makes IsValidObject fall back

@@ -69,9 +69,8 @@ namespace Autodesk.Revit.Proxy.UI
             {
                 if (disposing)
                 {
-                    SelectionUIOptions* ptr = pOwnedObject;
-                    APISelectionUIOptions_realDispose(ptr);
-                    delete((void*)ptr, 32uL);
+                    APISelectionUIOptions_realDispose(pOwnedObject);
+                    delete(pOwnedObject, 32uL);
                 }
                 else
                 {
@@ -83,13 +82,8 @@ namespace Autodesk.Revit.Proxy.UI
                     }
                     else if (!exitWithoutAtExitGet())
                     {
-                        pOwnedObject = m_pOwnedObject;
-                        SelectionUIOptions* ptr2 = pOwnedObject;
-                        if (ptr2 != null)
-                        {
-                            APISelectionUIOptions_realDispose(ptr2);
-                            delete((void*)ptr2, 32uL);
-                        }
+                        APISelectionUIOptions_realDispose(pOwnedObject);
+                        delete(pOwnedObject, 32uL);
                     }
                 }
                 // Clearing the pointer makes later calls no-ops and makes IsValidObject fall back

@@ -57,7 +57,7 @@ namespace Autodesk.Revit.Proxy.UI
             {
                 if (disposing)
                 {
-                    delete((void*)pOwnedObject, 1uL);
+                    delete(pOwnedObject, 1uL);
                 }
                 else
                 {
@@ -67,7 +67,7 @@ namespace Autodesk.Revit.Proxy.UI
                     }
                     else if (!exitWithoutAtExitGet())
                     {
-                        delete((void*)m_pOwnedObject, 1uL);
+                        delete(m_pOwnedObject, 1uL);
                     }
                 }
                 // Clearing the pointer makes a repeated release a no-op and makes getValidObject

@@ -69,9 +69,8 @@ namespace Autodesk.Revit.Proxy.UI
             {
                 if (disposing)
                 {
-                    UIView* ptr = pOwnedObject;
-                    APIUIView_realDispose(ptr);
-                    delete((void*)ptr, 24uL);
+                    APIUIView_realDispose(pOwnedObject);
+                    delete(pOwnedObject, 24uL);
                 }
                 else
                 {
@@ -83,13 +82,8 @@ namespace Autodesk.Revit.Proxy.UI
                     }
                     else if (!exitWithoutAtExitGet())
                     {
-                        pOwnedObject = m_pOwnedObject;
-                        UIView* ptr2 = pOwnedObject;
-                        if (ptr2 != null)
-                        {
-                            APIUIView_realDispose(ptr2);
-                            delete((void*)ptr2, 24uL);
-                        }
+                        APIUIView_realDispose(pOwnedObject);
+                        delete(pOwnedObject, 24uL);
                     }
                 }
                 // Clearing the pointer makes later calls no-ops and makes IsValidObject fall back

@@ -70,9 +70,8 @@ namespace Autodesk.Revit.Proxy.UI.Selection
             {
                 if (disposing)
                 {
-                    ModScope* ptr = pOwnedObject;
-                    APIModScope_realDispose(ptr);
-                    delete((void*)ptr, 112uL);
+                    APIModScope_realDispose(pOwnedObject);
+                    delete(pOwnedObject, 112uL);
                 }
                 else
                 {
@@ -84,13 +83,8 @@ namespace Autodesk.Revit.Proxy.UI.Selection
                     }
                     else if (!exitWithoutAtExitGet())
                     {
-                        pOwnedObject = m_pOwnedObject;
-                        ModScope* ptr2 = pOwnedObject;
-                        if (ptr2 != null)
-                        {
-                            APIModScope_realDispose(ptr2);
-                            delete((void*)ptr2, 112uL);
-                        }
+                        APIModScope_realDispose(pOwnedObject);
+                        delete(pOwnedObject, 112uL);
                     }
                 }
                 // Clearing the pointer makes later calls no-ops and makes IsValidObject fall back
