@@ -103,7 +103,7 @@ namespace Autodesk.Revit.Proxy.UI
             {
                 // An owned pointer counts as valid without asking the native side; only a borrowed
                 // object is checked through the weak reference.
-                bool result = ((m_pOwnedObject != null) ? true : m_wpRefObject.isValid());
+                bool result = m_pOwnedObject != null || m_wpRefObject.isValid();
                 // Keeps this wrapper reachable until the check is done, so finalization cannot
                 // free the native object mid-call.
                 GC.KeepAlive(this);
@@ -117,14 +117,14 @@ namespace Autodesk.Revit.Proxy.UI
         /// </summary>
         protected unsafe MacroManagerUI* getValidObject()
         {
-            MacroManagerUI* ptr = m_pOwnedObject;
-            MacroManagerUI* ptr2 = ((ptr != null) ? ptr : m_wpRefObject.getValidPtr());
-            if (ptr2 == null)
+            MacroManagerUI* pOwnedObject = m_pOwnedObject;
+            MacroManagerUI* ptr = pOwnedObject != null ? pOwnedObject : m_wpRefObject.getValidPtr();
+            if (ptr == null)
             {
                 throw new InvalidObjectExceptionProxy(new FunctionIdProxy("F:\\Ship\\2025_px64\\Source\\Revit\\RevitUIAPI\\gensrc\\APIMacroManagerUIProxy.cpp", 85, "Autodesk::Revit::Proxy::UI::MacroManagerUIProxy::getValidObject"), "Cannot access disposed object of type MacroManagerUI.");
             }
             GC.KeepAlive(this);
-            return ptr2;
+            return ptr;
         }
 
         internal unsafe MacroManagerUI* getNativeObjectAsMacroManagerUI()

@@ -102,7 +102,7 @@ namespace Autodesk.Revit.Proxy.UI
             {
                 // An owned pointer counts as valid outright; only a borrowed object is checked
                 // through the weak reference.
-                bool result = ((m_pOwnedObject != null) ? true : m_wpRefObject.isValid());
+                bool result = m_pOwnedObject != null || m_wpRefObject.isValid();
                 // Keeps this wrapper reachable until the check completes, so finalization cannot
                 // free the native object meanwhile.
                 GC.KeepAlive(this);
@@ -116,14 +116,14 @@ namespace Autodesk.Revit.Proxy.UI
         /// </summary>
         protected unsafe SelectionUIOptions* getValidObject()
         {
-            SelectionUIOptions* ptr = m_pOwnedObject;
-            SelectionUIOptions* ptr2 = ((ptr != null) ? ptr : m_wpRefObject.getValidPtr());
-            if (ptr2 == null)
+            SelectionUIOptions* pOwnedObject = m_pOwnedObject;
+            SelectionUIOptions* ptr = pOwnedObject != null ? pOwnedObject : m_wpRefObject.getValidPtr();
+            if (ptr == null)
             {
                 throw new InvalidObjectExceptionProxy(new FunctionIdProxy("F:\\Ship\\2025_px64\\Source\\Revit\\RevitUIAPI\\gensrc\\APISelectionUIOptionsProxy.cpp", 317, "Autodesk::Revit::Proxy::UI::SelectionUIOptionsProxy::getValidObject"), "Cannot access disposed object of type SelectionUIOptions.");
             }
             GC.KeepAlive(this);
-            return ptr2;
+            return ptr;
         }
 
         internal unsafe SelectionUIOptions* getNativeObjectAsSelectionUIOptions()

@@ -103,7 +103,7 @@ namespace Autodesk.Revit.Proxy.UI.Selection
             {
                 // An owned pointer counts as valid outright; only a borrowed object is checked
                 // through the weak reference.
-                bool result = ((m_pOwnedObject != null) ? true : m_wpRefObject.isValid());
+                bool result = m_pOwnedObject != null || m_wpRefObject.isValid();
                 // Keeps this wrapper reachable until the check completes, so finalization cannot
                 // free the native object meanwhile.
                 GC.KeepAlive(this);
@@ -117,14 +117,14 @@ namespace Autodesk.Revit.Proxy.UI.Selection
         /// </summary>
         protected unsafe ModScope* getValidObject()
         {
-            ModScope* ptr = m_pOwnedObject;
-            ModScope* ptr2 = ((ptr != null) ? ptr : m_wpRefObject.getValidPtr());
-            if (ptr2 == null)
+            ModScope* pOwnedObject = m_pOwnedObject;
+            ModScope* ptr = pOwnedObject != null ? pOwnedObject : m_wpRefObject.getValidPtr();
+            if (ptr == null)
             {
                 throw new InvalidObjectExceptionProxy(new FunctionIdProxy("F:\\Ship\\2025_px64\\Source\\Revit\\RevitUIAPI\\gensrc\\APIModScopeProxy.cpp", 145, "Autodesk::Revit::Proxy::UI::Selection::SelectionProxy::getValidObject"), "Cannot access disposed object of type ModScope.");
             }
             GC.KeepAlive(this);
-            return ptr2;
+            return ptr;
         }
 
         internal unsafe ModScope* getNativeObjectAsModScope()
